@@ -52,6 +52,49 @@ namespace Rentanix.BMSPlayer.Sequence
 	        public const int TypeRecord		= 0x04 << 16; // event mask
 	}
 
+	/// <summary>
+	/// The codes that Bms adds to its event list, in BmsEventCode's packing. A lane is added to
+	/// the note and judge codes, so their low byte is zero.
+	/// </summary>
+	public class OpEvent
+	{
+		public const int TIMER		= BmsEventCode.TypeSeqCtrl;
+		public const int NEWBAR		= BmsEventCode.TypeSeqCtrl;	// + EventAttribute.MEASURE
+		public const int BGA		= BmsEventCode.PlayBackChorus;	// ch 01
+		public const int CHBPM		= BmsEventCode.ChangeBPM;	// ch 03
+		public const int BGA_MISS	= BmsEventCode.ChangeBMP;	// ch 04
+		public const int BGAPOOR		= BmsEventCode.ChangeBMPPoor;	// ch 06
+		public const int BGALAYER	= BmsEventCode.ChangeBMPLayer;	// ch 07
+		public const int EXBPM		= BmsEventCode.ChangeBPMFromList;	// ch 08
+		public const int STOP		= BmsEventCode.StopSequenceFromList;	// ch 09
+		public const int DAMAGE		= BmsEventCode.ChangeTextFromList;	// ch 99
+
+		public const int PLAY		= BmsEventCode.TypeNote;
+		public const int PLAY1P		= BmsEventCode.NoteObj;
+		public const int PLAY1P_LN	= BmsEventCode.NoteOn;
+		public const int PLAY1P_LN_END	= BmsEventCode.NoteOff;
+		public const int PLAY2P		= BmsEventCode.NoteHid;
+
+		public const int EXIT_REAL	= BmsEventCode.JudgeWaveAssign;
+		public const int MISS		= BmsEventCode.JudgePoorNote;
+		public const int LN_MISS		= BmsEventCode.JudgePoorNoteOn;
+		public const int LN_END_MISS	= BmsEventCode.JudgePoorNoteOff;
+		public const int ENTRY_REAL	= BmsEventCode.JudgeStartNote;
+		public const int ENTRY_LN	= BmsEventCode.JudgeStartNoteOn;
+		public const int ENTRY_LN_END	= BmsEventCode.JudgeStartNoteOff;
+	}
+
+	/// <summary>
+	/// Values of BmsEvent.EventAttr for the notes; MEASURE is the low byte of the bar line.
+	/// </summary>
+	public class EventAttribute
+	{
+		public const int MEASURE		= BmsEventCode.BarLine & 0xff;
+		public const int REAL		= OpEvent.PLAY1P;
+		public const int LN_START	= OpEvent.PLAY1P_LN;
+		public const int LN_END_JUDGE	= OpEvent.PLAY1P_LN_END;
+	}
+
 	//---------------------------------------------------------------------------
 	// BmsEvent
 	//   BMSイベントデータ
