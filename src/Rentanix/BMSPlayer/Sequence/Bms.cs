@@ -134,7 +134,7 @@ namespace Rentanix.BMSPlayer.Sequence {
 					if (str.IndexOf("#RANDOM ") == 0) {
 						int rndc = ParseInt(bmsLine.Substring("#RANDOM ".Length));
 						if (rndc > 0) {
-							rndIndex = r.Next(rndc);
+							rndIndex = r.Next(rndc) + 1;
 							rndarr.Add(rndIndex);
 							rarr++;
 						}
@@ -428,6 +428,8 @@ namespace Rentanix.BMSPlayer.Sequence {
 			int noteCount = 0;
 			for (int i = 0; i < events; i++) {
 				BmsEvent e = eventData[i];
+				totalSec += (e.TickCount - oldTick) * CurrentMSPT;
+				oldTick = e.TickCount;
 				switch (e.EventType) {
 					case OpEvent.TIMER:
 						switch (e.Event) {
@@ -448,8 +450,6 @@ namespace Rentanix.BMSPlayer.Sequence {
 						}
 						break;
 				}
-				totalSec += (e.TickCount - oldTick) * CurrentMSPT;
-				oldTick = e.TickCount;
 			}
 			infoData.playtime = (int)totalSec;
 			infoData.totalnotes = noteCount;
