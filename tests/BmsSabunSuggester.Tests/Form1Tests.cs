@@ -72,6 +72,12 @@ namespace BmsSabunSuggester.Tests
             typeof(Form1).GetMethod("listBox1_DragDrop", Private).Invoke(form, new object[] { form, e });
         }
 
+        void DropLibraryAndChart(Form1 form)
+        {
+            Drop(form, Path.Combine(root, "lib"));
+            Drop(form, chart);
+        }
+
         static string Status(Form1 form)
         {
             return Field<Label>(form, "labelStatus").Text;
@@ -125,8 +131,7 @@ namespace BmsSabunSuggester.Tests
         {
             OnForm(form =>
             {
-                Drop(form, Path.Combine(root, "lib"));
-                Drop(form, chart);
+                DropLibraryAndChart(form);
                 ListBox list = Field<ListBox>(form, "listBox1");
                 Assert.Equal(songA, Assert.Single(list.Items.Cast<object>()).ToString());
                 Assert.Contains("Another", Field<Label>(form, "labelDropedInfo").Text);
@@ -143,8 +148,7 @@ namespace BmsSabunSuggester.Tests
         {
             OnForm(form =>
             {
-                Drop(form, Path.Combine(root, "lib"));
-                Drop(form, chart);
+                DropLibraryAndChart(form);
                 Field<ListBox>(form, "listBox1").SelectedIndex = 0;
                 string[] lines = Field<Label>(form, "labelSelectedInfo").Text.Split('\n');
                 Assert.Equal("(\u266ax3) [] Easy - ", lines[1]);
@@ -157,8 +161,7 @@ namespace BmsSabunSuggester.Tests
         {
             OnForm(form =>
             {
-                Drop(form, Path.Combine(root, "lib"));
-                Drop(form, chart);
+                DropLibraryAndChart(form);
                 Field<ListBox>(form, "listBox1").SelectedIndex = 0;
                 Field<Button>(form, "btnCopy").PerformClick();
                 Assert.Equal("BMSファイルをフォルダにコピーしました。", Status(form));
