@@ -29,6 +29,12 @@ namespace BmsSabunSuggester.Tests
             File.WriteAllText(Path.Combine(songA, "easy.bms"), "#TITLE Easy\n#PLAYLEVEL 3\n#WAV01 kick.wav\n");
             chart = Path.Combine(root, "sabun.bme");
             File.WriteAllText(chart, "#TITLE Another\n#PLAYLEVEL 9\n#WAV01 kick.wav\n#WAV02 snare.wav\n#WAV03 hat.wav\n#00111:010203\n");
+            ClearIndex();
+        }
+
+        // Form1's folder index is static: each test starts from an empty one.
+        static void ClearIndex()
+        {
             FieldInfo dir = typeof(Form1).GetField("dir", Private);
             dir.SetValue(null, Activator.CreateInstance(dir.FieldType));
         }
@@ -184,8 +190,7 @@ namespace BmsSabunSuggester.Tests
             Assert.Equal(5, lines.Length);
             Assert.Contains(lines, l => l.StartsWith(songA + "*") && l.EndsWith("*bg/*") && l.Contains("kick/"));
 
-            FieldInfo dir = typeof(Form1).GetField("dir", Private);
-            dir.SetValue(null, Activator.CreateInstance(dir.FieldType));
+            ClearIndex();
             OnForm(form =>
             {
                 ClickThroughDialog(form, "btnLoad", saved);
