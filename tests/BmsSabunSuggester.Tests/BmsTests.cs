@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Rentanix.BMSPlayer.Sequence;
 using Xunit;
@@ -32,6 +33,14 @@ namespace BmsSabunSuggester.Tests
             bms.AddJudgeEvent(24);
             Assert.Equal(6, bms.infoData.totalnotes);
             Assert.True(bms.events > events);
+            // The long note that ends lane 2 is missed once its end has passed.
+            Assert.Contains(bms.eventData.Take(bms.events), e => e.Event == OpEvent.LN_END_MISS + 2);
+            // By tick, and within a tick by event number, highest first.
+            for (int i = 1; i < bms.events; i++)
+            {
+                BmsEvent a = bms.eventData[i - 1], b = bms.eventData[i];
+                Assert.True(a.TickCount < b.TickCount || a.TickCount == b.TickCount && a.Event >= b.Event, a + " before " + b);
+            }
         }
 
         [Fact]

@@ -408,7 +408,7 @@ namespace Rentanix.BMSPlayer.Sequence {
 				if (eventTmp[i].EventAttr == EventAttribute.REAL) {
 					AddEvent(eventTmp[i].TickCount + PoorTick, OpEvent.MISS + i, 0);
 				} else if (eventTmp[i].EventAttr == EventAttribute.LN_END_JUDGE) {
-					AddEvent(eventTmp[i].TickCount + PoorTick, OpEvent.ENTRY_LN_END + i, 0);
+					AddEvent(eventTmp[i].TickCount + PoorTick, OpEvent.LN_END_MISS + i, 0);
 				}
 			}
 			SortEventList();
@@ -537,7 +537,7 @@ namespace Rentanix.BMSPlayer.Sequence {
 						} else if (ptr1 >= tmp) {
 							temp[p] = eventData[ptr2];
 							ptr2++;
-						} else if (eventData[ptr1].TickCount < eventData[ptr2].TickCount) {
+						} else if (eventData[ptr1].TickCount <= eventData[ptr2].TickCount) {
 							temp[p] = eventData[ptr1];
 							ptr1++;
 						} else {
