@@ -189,13 +189,15 @@ namespace BmsSabunSuggester
             // edits dir itself.
             List<DirInfo> t = dir, s = new List<DirInfo>();
             int i;
+            Random r = new Random();
             // Each round picks one random sound name and keeps only the folders that hold it.
             // Example: 300 folders, then 4, then 1, and the loop stops. The search ends after 49
             // rounds.
             for (i = 1; i < 50; i++)
             {
                 labelStatus.Text = "検索中... L"+i+" : "+t.Count+"/"+dir.Count;
-                s = t.FindAll(d => d.ContainsWav(wavData[new Random().Next(wavData.Count)]));
+                string wav = wavData[r.Next(wavData.Count)];
+                s = t.FindAll(d => d.ContainsWav(wav));
 
                 // When nothing matches, the previous set is kept, so a folder lacking one sound is
                 // not dropped for it.

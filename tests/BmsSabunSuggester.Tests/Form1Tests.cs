@@ -142,6 +142,16 @@ namespace BmsSabunSuggester.Tests
                 Assert.Equal(songA, Assert.Single(list.Items.Cast<object>()).ToString());
                 Assert.Contains("Another", Field<Label>(form, "labelDropedInfo").Text);
 
+                // Its sounds are split between SongA and SongB: each round tests every folder
+                // against one name, so one of the two is left.
+                string split = Path.Combine(root, "split.bme");
+                File.WriteAllText(split, "#WAV01 kick.wav\n#WAV02 piano.wav\n");
+                for (int i = 0; i < 20; i++)
+                {
+                    Drop(form, split);
+                    Assert.Single(list.Items.Cast<object>());
+                }
+
                 string notAChart = Path.Combine(root, "readme.txt");
                 File.WriteAllText(notAChart, "hello\n");
                 Drop(form, notAChart);
