@@ -246,9 +246,8 @@ namespace BmsSabunSuggester
                     foreach (DirInfo d in dir)
                         sw.WriteLine(d.Serialize());
                 }
+                labelStatus.Text = "OK." + dir.Count + "エントリを保存しました";
             }
-            // Runs even when the dialog was cancelled.
-            labelStatus.Text = "OK." + dir.Count + "エントリを保存しました";
         }
 
         private void btnLoad_Click(object sender, EventArgs e)
@@ -257,9 +256,6 @@ namespace BmsSabunSuggester
             openFileDialog1.FileName = "DirDB.txt";
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
-                // Cleared before the header is checked, so a wrong file leaves the list empty.
-                dir = new List<DirInfo>();
-
                 using (StreamReader sr = new StreamReader(openFileDialog1.FileName))
                 {
                     if (sr.ReadLine() != "これはBMSフォルダのデータベースなの")
@@ -267,14 +263,15 @@ namespace BmsSabunSuggester
                         labelStatus.Text = "形式が違ってそうです...";
                         return;
                     }
+                    dir = new List<DirInfo>();
                     while (!sr.EndOfStream)
                     {
                         // One entry per line; a malformed line throws out of the handler.
                         dir.Add(DirInfo.Load(sr.ReadLine()));
                     }
                 }
+                labelStatus.Text = "OK." + dir.Count + "エントリを読み込みました。\nインストールしたいBMSファイルをドロップするか、さらにフォルダを追加できます。";
             }
-            labelStatus.Text = "OK." + dir.Count + "エントリを読み込みました。\nインストールしたいBMSファイルをドロップするか、さらにフォルダを追加できます。";
         }
 
         private void listBox1_SelectedIndexChanged(object sender, EventArgs e)
