@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
-using BmsSabunSuggester.Properties;
 
 
 namespace Rentanix.BMSPlayer.Sequence {
@@ -19,7 +18,7 @@ namespace Rentanix.BMSPlayer.Sequence {
 		public BmsInfo infoData = new BmsInfo();
 
 		public int events;
-		public BmsEvent[] eventData = new BmsEvent[65536];
+		public BmsEvent[] eventData = new BmsEvent[MaxEvents];
 		public BmsBarInfo[] barInfo = new BmsBarInfo[1000];
 
 		//譜面データをテキスト格納（スタックを吐いていく）
@@ -485,7 +484,6 @@ namespace Rentanix.BMSPlayer.Sequence {
 					int ptr2 = tmp;
 					int EndIndex = (ptr2 + Size2 <= events) ? ptr2 + Size2 : events;
 					int p;
-					int pt;
 
 					int pa = EndIndex - ptr1;
 					if (pa <= Size2)
