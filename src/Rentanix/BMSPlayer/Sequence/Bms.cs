@@ -57,12 +57,11 @@ namespace Rentanix.BMSPlayer.Sequence {
 		}
 
 		public string GetStageFileName() {
-			string str, stageFile;
+			string str;
 			foreach (string bmsLine in bmsText) {
 				str = bmsLine.ToUpper();
 				if (str.IndexOf("#STAGEFILE ") == 0) {
-					stageFile = bmsLine.Substring("#STAGEFILE ".Length);
-					return stageFile;
+					return bmsLine.Substring("#STAGEFILE ".Length);
 				}
 			}
 			return "";
@@ -198,9 +197,7 @@ namespace Rentanix.BMSPlayer.Sequence {
 							if (channel < 0 || channel >= ValueOfZZ) {
 								continue;
 							}
-							double val;
-							val = ParseDouble(bmsLine.Substring("#BPM__ ".Length));
-							bpmlist[channel] = val;
+							bpmlist[channel] = ParseDouble(bmsLine.Substring("#BPM__ ".Length));
 						}
 
 						if (str.IndexOf("#STOP") == 0) {
@@ -520,11 +517,9 @@ namespace Rentanix.BMSPlayer.Sequence {
 
 				while (true) {
 					int StartIndex = Size1 * Index;
-					int p1 = StartIndex;
-					int tmp = p1 + Size2;
-					int p2 = tmp;
-					int EndIndex = (events < p2 + Size2) ? events : (p2 + Size2);
-					int pa = EndIndex - p1;
+					int tmp = StartIndex + Size2;
+					int EndIndex = (events < tmp + Size2) ? events : (tmp + Size2);
+					int pa = EndIndex - StartIndex;
 					if (pa <= Size2) { break; }
 					int ptr1 = StartIndex;
 					int ptr2 = tmp;
