@@ -117,7 +117,7 @@ namespace Rentanix.BMSPlayer.Sequence {
 			int rndIndex = -1;
 			var rndarr = new List<int>();
 			Random r = new Random(rndSeed);
-			int rarr = 0;
+			int rndCount = 0;
 			//#IF文無視用のフラグ
 			bool ignore = false;
 			
@@ -134,7 +134,7 @@ namespace Rentanix.BMSPlayer.Sequence {
 						if (rndc > 0) {
 							rndIndex = r.Next(rndc) + 1;
 							rndarr.Add(rndIndex);
-							rarr++;
+							rndCount++;
 						}
 					} else if (str.IndexOf("#IF ") == 0) {
 						if (rndIndex != ParseInt(bmsLine.Substring("#IF ".Length))) {
@@ -241,12 +241,12 @@ namespace Rentanix.BMSPlayer.Sequence {
 				}
 
 				//二回目読み込み
-				rarr = 0;
+				rndCount = 0;
 				ignore = false;
 
 				//二回目は必要情報と、小節、チャンネルデータを解析します。」
 				//イベントの開始時刻を格納
-				int[] lognLNStart = new int[32];
+				int[] longNoteStart = new int[32];
 				var tmpLN = new int[32];
 				
 				foreach (string bmsLine in bmsText) {
@@ -256,8 +256,8 @@ namespace Rentanix.BMSPlayer.Sequence {
 					} else if (!ignore) {
 						//#RANDOM文で、取ったランダム値を設定
 						if (str.IndexOf("#RANDOM ") == 0) {
-							rndIndex = rarr < rndarr.Count ? rndarr[rarr] : 0;
-							rarr++;
+							rndIndex = rndCount < rndarr.Count ? rndarr[rndCount] : 0;
+							rndCount++;
 						} else if (str.IndexOf("#IF ") == 0) {
 							if (rndIndex != ParseInt(bmsLine.Substring("#IF ".Length))) {
 								//#IF文が #ENDIF文まで無視するフラグを立てる
@@ -323,13 +323,13 @@ namespace Rentanix.BMSPlayer.Sequence {
 										if (lane == 8 || lane == 9 || lane == 24 || lane == 25) {
 											infoData.is7Key = true;
 										}
-										if (value == LNOBJ && lognLNStart[lane] != 0) {
-											eventData[lognLNStart[lane]].Event = OpEvent.PLAY1P_LN + lane;
-											eventData[lognLNStart[lane]].Data2 = tick;
-											AddEvent(tick, OpEvent.PLAY1P_LN_END + lane, eventData[lognLNStart[lane]].Data);
-											lognLNStart[lane] = 0;
+										if (value == LNOBJ && longNoteStart[lane] != 0) {
+											eventData[longNoteStart[lane]].Event = OpEvent.PLAY1P_LN + lane;
+											eventData[longNoteStart[lane]].Data2 = tick;
+											AddEvent(tick, OpEvent.PLAY1P_LN_END + lane, eventData[longNoteStart[lane]].Data);
+											longNoteStart[lane] = 0;
 										} else {
-											lognLNStart[lane] = AddEvent(tick, OpEvent.PLAY1P + lane, value);
+											longNoteStart[lane] = AddEvent(tick, OpEvent.PLAY1P + lane, value);
 										}
 									} else if (channel < 80) {
 										int lane = channel - 48;
@@ -366,24 +366,24 @@ namespace Rentanix.BMSPlayer.Sequence {
 
 		//判定データ追加
 		public void AddJudgeEvent(int PoorTick) {
-			int etmpCount = events;
-			var eventTmp = new BmsEvent[32];
+			int eventCount = events;
+			var lastNote = new BmsEvent[32];
 
 
-			for (int etmp = 0; etmp < etmpCount; etmp++) {
-				BmsEvent e = eventData[etmp];
+			for (int i = 0; i < eventCount; i++) {
+				BmsEvent e = eventData[i];
 				if (e.EventType == OpEvent.PLAY) {
 					int pChannel = e.EventLane;
 					int poorTickAbove;
-					if (eventTmp[pChannel].EventType == OpEvent.PLAY) {
-						int poorTick = Math.Min((e.TickCount - eventTmp[pChannel].TickCount) / 2, PoorTick);
+					if (lastNote[pChannel].EventType == OpEvent.PLAY) {
+						int poorTick = Math.Min((e.TickCount - lastNote[pChannel].TickCount) / 2, PoorTick);
 						poorTickAbove = e.TickCount - poorTick;
-						if (eventTmp[pChannel].EventAttr == EventAttribute.REAL) {
-							AddEvent(Math.Min(poorTickAbove, eventTmp[pChannel].TickCount + PoorTick), OpEvent.MISS + pChannel, 0);
-						} else if (eventTmp[pChannel].EventAttr == EventAttribute.LN_START) {
-							AddEvent(Math.Min(poorTickAbove, eventTmp[pChannel].TickCount + PoorTick), OpEvent.LN_MISS + pChannel, 0);
-						} else if (eventTmp[pChannel].EventAttr == EventAttribute.LN_END_JUDGE) {
-							AddEvent(Math.Min(poorTickAbove, eventTmp[pChannel].TickCount + PoorTick), OpEvent.LN_END_MISS + pChannel, 0);
+						if (lastNote[pChannel].EventAttr == EventAttribute.REAL) {
+							AddEvent(Math.Min(poorTickAbove, lastNote[pChannel].TickCount + PoorTick), OpEvent.MISS + pChannel, 0);
+						} else if (lastNote[pChannel].EventAttr == EventAttribute.LN_START) {
+							AddEvent(Math.Min(poorTickAbove, lastNote[pChannel].TickCount + PoorTick), OpEvent.LN_MISS + pChannel, 0);
+						} else if (lastNote[pChannel].EventAttr == EventAttribute.LN_END_JUDGE) {
+							AddEvent(Math.Min(poorTickAbove, lastNote[pChannel].TickCount + PoorTick), OpEvent.LN_END_MISS + pChannel, 0);
 						}
 					} else {
 						poorTickAbove = Math.Max(e.TickCount - PoorTick, 0);
@@ -397,14 +397,14 @@ namespace Rentanix.BMSPlayer.Sequence {
 					} else if (e.EventAttr == EventAttribute.LN_END_JUDGE) {
 						AddEvent(poorTickAbove, OpEvent.ENTRY_LN_END + pChannel, e.TickCount);
 					}
-					eventTmp[pChannel] = e;
+					lastNote[pChannel] = e;
 				}
 			}
 			for (int i = 0; i < 32; i++) {
-				if (eventTmp[i].EventAttr == EventAttribute.REAL) {
-					AddEvent(eventTmp[i].TickCount + PoorTick, OpEvent.MISS + i, 0);
-				} else if (eventTmp[i].EventAttr == EventAttribute.LN_END_JUDGE) {
-					AddEvent(eventTmp[i].TickCount + PoorTick, OpEvent.LN_END_MISS + i, 0);
+				if (lastNote[i].EventAttr == EventAttribute.REAL) {
+					AddEvent(lastNote[i].TickCount + PoorTick, OpEvent.MISS + i, 0);
+				} else if (lastNote[i].EventAttr == EventAttribute.LN_END_JUDGE) {
+					AddEvent(lastNote[i].TickCount + PoorTick, OpEvent.LN_END_MISS + i, 0);
 				}
 			}
 			SortEventList();
@@ -477,8 +477,8 @@ namespace Rentanix.BMSPlayer.Sequence {
 				while (true) {
 					int StartIndex = Size1 * Index;
 					int ptr1 = StartIndex;
-					int tmp = ptr1 + Size2;
-					int ptr2 = tmp;
+					int MidIndex = ptr1 + Size2;
+					int ptr2 = MidIndex;
 					int EndIndex = (ptr2 + Size2 <= events) ? ptr2 + Size2 : events;
 					int p;
 
@@ -490,7 +490,7 @@ namespace Rentanix.BMSPlayer.Sequence {
 						if (ptr2 >= EndIndex) {
 							temp[p] = eventData[ptr1];
 							ptr1++;
-						} else if (ptr1 >= tmp) {
+						} else if (ptr1 >= MidIndex) {
 							temp[p] = eventData[ptr2];
 							ptr2++;
 						} else if (eventData[ptr1].Event > eventData[ptr2].Event) {
@@ -517,17 +517,17 @@ namespace Rentanix.BMSPlayer.Sequence {
 
 				while (true) {
 					int StartIndex = Size1 * Index;
-					int tmp = StartIndex + Size2;
-					int EndIndex = (events < tmp + Size2) ? events : (tmp + Size2);
+					int MidIndex = StartIndex + Size2;
+					int EndIndex = (events < MidIndex + Size2) ? events : (MidIndex + Size2);
 					int pa = EndIndex - StartIndex;
 					if (pa <= Size2) { break; }
 					int ptr1 = StartIndex;
-					int ptr2 = tmp;
+					int ptr2 = MidIndex;
 					for (int p = 0; p < pa; p++) {
 						if (ptr2 >= EndIndex) {
 							temp[p] = eventData[ptr1];
 							ptr1++;
-						} else if (ptr1 >= tmp) {
+						} else if (ptr1 >= MidIndex) {
 							temp[p] = eventData[ptr2];
 							ptr2++;
 						} else if (eventData[ptr1].TickCount <= eventData[ptr2].TickCount) {
