@@ -13,14 +13,14 @@ namespace BmsSabunSuggester
     // 差分譜面のインストール先を推定するソフト
     class DirInfo
     {
-        /// <summary>
-        /// Sound and image names are dictionary keys without extension; the values are always null.
-        /// </summary>
         public string FullPath;
         /// <summary>
         /// Set by the first Serialize call and returned from then on; nothing clears it.
         /// </summary>
         private string serializedCache;
+        /// <summary>
+        /// Sound and image names are dictionary keys without extension; the values are always null.
+        /// </summary>
         public Dictionary<string, string> WavFiles = new Dictionary<string, string>();
         public Dictionary<string, string> BmpFiles = new Dictionary<string, string>();
 
@@ -54,11 +54,11 @@ namespace BmsSabunSuggester
         {
             DirInfo d = new DirInfo();
 
-            string[] t1 = serialized.Split('*');
-            d.FullPath = t1[0];
-            foreach (string s in t1[1].Split(new char[]{'/'},StringSplitOptions.RemoveEmptyEntries))
+            string[] fields = serialized.Split('*');
+            d.FullPath = fields[0];
+            foreach (string s in fields[1].Split(new char[]{'/'},StringSplitOptions.RemoveEmptyEntries))
                 d.WavFiles.Add(s, null);
-            foreach (string s in t1[2].Split(new char[]{'/'},StringSplitOptions.RemoveEmptyEntries))
+            foreach (string s in fields[2].Split(new char[]{'/'},StringSplitOptions.RemoveEmptyEntries))
                 d.BmpFiles.Add(s, null);
 
             return d;
@@ -187,13 +187,12 @@ namespace BmsSabunSuggester
 
             // t starts as the same list object as dir. If no round narrows it, the RemoveAll below
             // edits dir itself.
-            List<DirInfo> t = dir, s = new List<DirInfo>();
-            int i;
+            List<DirInfo> t = dir, s;
             Random r = new Random();
             // Each round picks one random sound name and keeps only the folders that hold it.
             // Example: 300 folders, then 4, then 1, and the loop stops. The search ends after 49
             // rounds.
-            for (i = 1; i < 50; i++)
+            for (int i = 1; i < 50; i++)
             {
                 labelStatus.Text = "検索中... L"+i+" : "+t.Count+"/"+dir.Count;
                 string wav = wavData[r.Next(wavData.Count)];
